@@ -1,0 +1,7 @@
+using MongoDB.Bson;
+
+namespace Cyvatra.Libraries.CSharp.MutexContainer.Factories.Interfaces;
+
+public interface IMongoMutexFactory : IMutexFactory<ObjectId>
+{
+}

@@ -1,0 +1,5 @@
+namespace Cyvatra.Libraries.CSharp.MutexContainer.Factories.Interfaces;
+
+public interface ISqlMutexFactory : IMutexFactory<long>
+{
+}

@@ -1,0 +1,7 @@
+using MongoDB.Bson;
+
+namespace Cyvatra.Libraries.CSharp.MutexContainer.FactoryBuilders.Interfaces;
+
+public interface IMongoMutexFactoryBuilder : IMutexFactoryBuilder<ObjectId>
+{
+}

@@ -1,0 +1,5 @@
+namespace Cyvatra.Libraries.CSharp.MutexContainer.FactoryBuilders.Interfaces;
+
+public interface ISqlMutexFactoryBuilder : IMutexFactoryBuilder<long>
+{
+}
