@@ -1,4 +1,3 @@
-using Cyvatra.Libraries.CSharp.MutexContainer;
 using Cyvatra.Libraries.CSharp.MutexContainer.FactoryBuilders.Interfaces;
 using Cyvatra.Libraries.CSharp.MutexContainer.Models;
 using Microsoft.Extensions.DependencyInjection;
