@@ -119,6 +119,12 @@ public class MutexContainerTests
         }));
         Assert.False(container.IsFilled);
         await Task.Run(() => container.Sync(() => Task.FromResult(0))).WaitAsync(Timeout);
+
+        container.WaitOne();
+        var waiting = await Task.Factory.StartNew(() => container.Sync(() => Task.FromResult(1))).WaitAsync(Timeout);
+        Assert.False(waiting.IsCompleted);
+        container.Release();
+        Assert.Equal(1, await waiting.WaitAsync(Timeout));
     }
 
     [Fact]

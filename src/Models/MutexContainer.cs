@@ -56,7 +56,8 @@ public class MutexContainer<TIdType>
     {
         try
         {
-            WaitOne();
+            lock (this) waiters++;
+            await mutex.WaitAsync();
             return await action.Invoke();
         }
         finally
