@@ -25,8 +25,7 @@ internal class MongoMutexFactoryBuilder : IMongoMutexFactoryBuilder
     {
         // One factory per record type, created on first request. Later calls for that type return
         // the stored factory, so its locks are shared.
-        var factory = factories.GetOrAdd(type, _ => new MongoMutexFactory()) as IMongoMutexFactory;
-        return factory;
+        return factories.GetOrAdd(type, _ => new MongoMutexFactory()) as IMongoMutexFactory;
     }
 
     IMutexFactory<ObjectId> IMutexFactoryBuilder<ObjectId>.GetFor<T>() => self.GetFor(typeof(T));

@@ -23,8 +23,7 @@ internal class SqlMutexFactoryBuilder : ISqlMutexFactoryBuilder
     {
         // Same per-type caching as the document-store builder, but the factories key their locks
         // by long IDs.
-        var factory = factories.GetOrAdd(type, _ => new SqlMutexFactory()) as ISqlMutexFactory;
-        return factory;
+        return factories.GetOrAdd(type, _ => new SqlMutexFactory()) as ISqlMutexFactory;
     }
 
     IMutexFactory<long> IMutexFactoryBuilder<long>.GetFor<T>() => self.GetFor(typeof(T));
